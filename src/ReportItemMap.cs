@@ -1,0 +1,9 @@
+namespace PayrollApp.Core
+{
+    /// <summary>
+    /// Has no members, so it serializes as an empty JSON object {}.
+    /// </summary>
+    public class ReportItemMap
+    {
+    }
+}
