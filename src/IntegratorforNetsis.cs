@@ -45,9 +45,9 @@ namespace PayrollApp.Core
         public IntegratorForNetsis(object ErpInfo)
         {
             this.ErpInfo = ErpInfo;
-            // Creates the COM kernel by its class id, so the library must be registered on the
-            // machine.
-            kernel = (Kernel)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65EB3876-89FF-459F-BF24-02E8DD7F2DB2")));
+            // Creates the kernel directly: activation by class id needs a registered COM library,
+            // which Mono does not have.
+            kernel = new Kernel();
             Sirket sirket = null;
             // ErpInfo must be a JObject. Otherwise the cast yields null and ToString throws.
             var Logininfo = JsonSerializer<NetsisLoginIfo>.DeSerialize((ErpInfo as JObject).ToString());
@@ -153,9 +153,9 @@ namespace PayrollApp.Core
             }
             finally
             {
-                if (fisanadetay != null)
+                if (fisanadetay != null && Marshal.IsComObject(fisanadetay))
                     Marshal.ReleaseComObject(fisanadetay);
-                if (Fisana != null)
+                if (Fisana != null && Marshal.IsComObject(Fisana))
                     Marshal.ReleaseComObject(Fisana);
             }
         }
@@ -172,9 +172,11 @@ namespace PayrollApp.Core
         /// </summary>
         public void Dispose()
         {
-            Marshal.ReleaseComObject(sirket);
+            if (Marshal.IsComObject(sirket))
+                Marshal.ReleaseComObject(sirket);
             kernel.FreeNetsisLibrary();
-            Marshal.ReleaseComObject(kernel);
+            if (Marshal.IsComObject(kernel))
+                Marshal.ReleaseComObject(kernel);
         }
         /// <summary>
         /// Returns matches as AY_KODU and MAS_FISNO joined by a hyphen, not as GUIDs, so results do
@@ -210,7 +212,8 @@ namespace PayrollApp.Core
             }
             finally
             {
-                Marshal.ReleaseComObject(RS);
+                if (Marshal.IsComObject(RS))
+                    Marshal.ReleaseComObject(RS);
             }
         }
         /// <summary>
@@ -236,7 +239,8 @@ namespace PayrollApp.Core
             }
             finally
             {
-                Marshal.ReleaseComObject(RSA);
+                if (Marshal.IsComObject(RSA))
+                    Marshal.ReleaseComObject(RSA);
             }
 
         }
