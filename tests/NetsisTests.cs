@@ -74,11 +74,7 @@ namespace PayrollApp.Core.Tests
             netsis.Dispose();
             Assert.Null(netsis.isVoucherNoExist(new List<string> { "x" }));
 
-            using (var connection = new SqliteConnection("Data Source=" + dbname))
-            {
-                connection.Open();
-                new SqliteCommand("UPDATE PARAM SET yedek11 = 'E'", connection).ExecuteNonQuery();
-            }
+            Query("UPDATE PARAM SET yedek11 = 'E'");
             Assert.Equal(true, Manager(PayrollIntegrationErpType.Netsis).ErpIntegrator.ErpParams["ProjeKodu"]);
         }
 
