@@ -50,7 +50,9 @@ namespace PayrollApp.Core
             kernel = new Kernel();
             Sirket sirket = null;
             // ErpInfo must be a JObject. Otherwise the cast yields null and ToString throws.
-            var Logininfo = JsonSerializer<NetsisLoginIfo>.DeSerialize((ErpInfo as JObject).ToString());
+            // Deserialized without JsonSerializer<T>, so a value of the wrong type throws its own
+            // error here rather than a null Logininfo failing later.
+            var Logininfo = JsonConvert.DeserializeObject<NetsisLoginIfo>((ErpInfo as JObject).ToString(), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
             sirket = CreateNewSirket(Logininfo);
             ErpParams = new Dictionary<string, object>();
             // Queries PARAM, so this needs the open company and runs after CreateNewSirket.
@@ -72,15 +74,16 @@ namespace PayrollApp.Core
                 var ToCreditlist = aResponseIntegrationData.IntegrationDatas.Where(x => x.creditAmount > 0).ToList();
                 Fisana = kernel.yeniFis(sirket);
                 Fisana.TransactSupport = false;
-                // Takes the segment after the first slash, so "x/3" gives AyKodu 3. A value
-                // without a slash throws and ends as a failed result.
+                // The period code is year/month, so "2025/12" gives AyKodu 12. A value without a
+                // slash throws and ends as a failed result.
                 Fisana.AyKodu = Convert.ToInt32(aResponseIntegrationData.periodId.Split('/')[1]);
                 Fisana.FisTip = TFisType.ftMahsup; //ftMahsup 
                 Fisana.ACIK1 = FisAcik1;
                 Fisana.ACIK2 = aResponseIntegrationData.requestId;
-                // Dated the last day of month AyKodu in the current year, so month 2 of a leap
+                // Dated the last day of month AyKodu in the period's year, so month 2 of a leap
                 // year gives day 29. AyKodu outside 1..12 throws.
-                Fisana.Tarih = new DateTime(DateTime.Now.Year, Fisana.AyKodu, DateTime.DaysInMonth(DateTime.Now.Year, Fisana.AyKodu));
+                int PeriodYear = Convert.ToInt32(aResponseIntegrationData.periodId.Split('/')[0]);
+                Fisana.Tarih = new DateTime(PeriodYear, Fisana.AyKodu, DateTime.DaysInMonth(PeriodYear, Fisana.AyKodu));
                 foreach (var item in ToDebitlist)
                 {
                     fisanadetay = Fisana.detayYeni();
@@ -212,7 +215,7 @@ namespace PayrollApp.Core
             }
             finally
             {
-                if (Marshal.IsComObject(RS))
+                if (RS != null && Marshal.IsComObject(RS))
                     Marshal.ReleaseComObject(RS);
             }
         }
@@ -239,7 +242,7 @@ namespace PayrollApp.Core
             }
             finally
             {
-                if (Marshal.IsComObject(RSA))
+                if (RSA != null && Marshal.IsComObject(RSA))
                     Marshal.ReleaseComObject(RSA);
             }
 

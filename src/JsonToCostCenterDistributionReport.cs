@@ -52,8 +52,8 @@ namespace PayrollApp.Core
                     break;
             }
 
-            // Conversion errors are swallowed, so an object that does not fit T is skipped without
-            // notice.
+            // Conversion errors are passed on, so an object that does not fit T fails the whole
+            // report rather than being left out of it.
             try
             {
                 if (jToken.Type == JTokenType.Property)
@@ -68,7 +68,7 @@ namespace PayrollApp.Core
             }
             catch (Exception e)
             {
-
+                throw;
             }
         }
 

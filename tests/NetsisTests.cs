@@ -82,7 +82,7 @@ namespace PayrollApp.Core.Tests
         public void PostsReportAsOneVoucherAndFindsIt()
         {
             var erp = Manager(PayrollIntegrationErpType.Netsis).ErpIntegrator;
-            var result = erp.MakeIntegration(Report("2026/03",
+            var result = erp.MakeIntegration(Report("2025/12",
                 new IntegrationData { accountCode = "770", description = "Wages", debtAmount = 100.5 },
                 new IntegrationData { accountCode = "335", description = "Net pay", creditAmount = 80 },
                 new IntegrationData { accountCode = "360", description = "Tax", debtAmount = 5, creditAmount = 25.5 },
@@ -91,7 +91,7 @@ namespace PayrollApp.Core.Tests
             Assert.True(result.IsSuccess, result.ExceptionMsg);
             var data = (JObject)result.Data;
             Assert.Equal("r1", (string)data["RequestID"]);
-            Assert.Equal(3, (int)data["Ay_Kodu"]);
+            Assert.Equal(12, (int)data["Ay_Kodu"]);
             Assert.Equal(result.voucherNo, (string)data["Guid"]);
             var fisno = (string)data["Fisno"];
             var voucher = Assert.Single(Query("SELECT * FROM MUHMAS"));
@@ -99,7 +99,7 @@ namespace PayrollApp.Core.Tests
             Assert.Equal(fisno, voucher["MAS_FISNO"]);
             Assert.Equal("PayRoll", voucher["MASACIK1"]);
             Assert.Equal("r1", voucher["MASACIK2"]);
-            Assert.Equal(new DateTime(DateTime.Now.Year, 3, 31).ToString("yyyy-MM-dd"), voucher["TARIH"]);
+            Assert.Equal("2025-12-31", voucher["TARIH"]);
 
             var lines = Query("SELECT HS_KOD, BA, TUTAR, PROJE_KODU, REF_KODU FROM MUHFIS ORDER BY rowid");
             Assert.Equal(new[] { "770 B 100.5", "360 B 5", "335 A 80", "360 A 25.5" },
@@ -109,7 +109,7 @@ namespace PayrollApp.Core.Tests
             Assert.Equal(4, extras.Count);
             Assert.All(extras, x => Assert.Equal(fisno + fisno, $"{x["MUHFISNO"]}{x["BELGE_NO"]}"));
 
-            Assert.Equal(new List<string> { "3-" + fisno }, erp.isVoucherNoExist(new List<string> { result.voucherNo, "unknown" }));
+            Assert.Equal(new List<string> { "12-" + fisno }, erp.isVoucherNoExist(new List<string> { result.voucherNo, "unknown" }));
             Assert.Empty(erp.isVoucherNoExist(new List<string> { "unknown" }));
         }
 

@@ -144,10 +144,12 @@ namespace PayrollApp.Core.Tests
         public void ReportParserTakesEveryObjectWithTheKeyInnermostFirst()
         {
             var parsed = new JsonToCostCenterDistributionReport<IntegrationData>(
-                "{\"costCenterDistributionReport\":{\"lines\":[{\"branchCode\":\"02\",\"creditAmount\":2},{\"branchCode\":\"03\",\"debtAmount\":\"x\"},{\"accountCode\":\"9\"}],\"branchCode\":\"01\"}}",
+                "{\"costCenterDistributionReport\":{\"lines\":[{\"branchCode\":\"02\",\"creditAmount\":2},{\"accountCode\":\"9\"}],\"branchCode\":\"01\"}}",
                 "branchCode");
             Assert.Equal(new[] { "02", "01" }, parsed.ObjectList.Select(x => x.branchCode));
             Assert.Throws<NullReferenceException>(() => new JsonToCostCenterDistributionReport<IntegrationData>("{}", "branchCode"));
+            Assert.ThrowsAny<Newtonsoft.Json.JsonException>(() => new JsonToCostCenterDistributionReport<IntegrationData>(
+                "{\"costCenterDistributionReport\":[{\"branchCode\":\"02\",\"creditAmount\":2},{\"branchCode\":\"03\",\"debtAmount\":\"x\"}]}", "branchCode"));
         }
     }
 }
