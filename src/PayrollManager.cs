@@ -27,7 +27,7 @@ namespace PayrollApp.Core
         private string PayrolLoginUrl { get { return this.BaseUrl + "/hrMobile/login"; } }
         private string BranchListUrl { get { return this.BaseUrl + "/organization/getBranchBaseList"; } }
         private string CostCenterListUrl { get { return this.BaseUrl + "/organization/getCostCenterList"; } }
-        private string PeriodListListUrl { get { return this.BaseUrl + "/period/getPeriodList"; } }
+        private string PeriodListUrl { get { return this.BaseUrl + "/period/getPeriodList"; } }
         private string CheckCostCenterDistributionReportForIntegrationUrl { get { return this.BaseUrl + "/payment/checkCostCenterDistributionReportForIntegration"; } }
         private string GetCostCenterDistributionReportForIntegrationUrl { get { return this.BaseUrl + "/payment/getCostCenterDistributionReportForIntegration"; } }
         private string SaveCostCenterDistributionReportForIntegrationUrl { get { return this.BaseUrl + "/payment/saveCostCenterDistributionReportForIntegration"; } }
@@ -151,7 +151,7 @@ namespace PayrollApp.Core
 
             if (this.PayrolUserInfo.isAssigned())
             {
-                var client = new RestClient(PeriodListListUrl);
+                var client = new RestClient(PeriodListUrl);
                 client.Timeout = UtiliyExtentions.ConvertMinutesToMilliseconds(60);
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("Content-Type", "application/json");
@@ -236,8 +236,8 @@ namespace PayrollApp.Core
 
                     // The same body is parsed a second time into the report rows, with
                     // "branchCode" passed to the parser as a key name.
-                    JsonToCostCenterDistributionReport<IntegrationData> JsonToCostCenterDistributionReport = new JsonToCostCenterDistributionReport<IntegrationData>(response.Content, "branchCode");
-                    aResponseIntegrationData.IntegrationDatas = JsonToCostCenterDistributionReport.ObjectList;
+                    JsonToCostCenterDistributionReport<IntegrationData> aJsonToCostCenterDistributionReport = new JsonToCostCenterDistributionReport<IntegrationData>(response.Content, "branchCode");
+                    aResponseIntegrationData.IntegrationDatas = aJsonToCostCenterDistributionReport.ObjectList;
                     return aResponseIntegrationData;
                 }
                 else
@@ -289,24 +289,24 @@ namespace PayrollApp.Core
         /// </summary>
         private IErpIntegrator CreateErpIntegrator()
         {
-            IErpIntegrator IErpIntegrator;
+            IErpIntegrator aErpIntegrator;
             switch (this.IntegrationSetting.ErpType)
             {
                 case PayrollIntegrationErpType.Tiger:
-                    IErpIntegrator = new IntegratorForTiger(this.ErpInfo);
+                    aErpIntegrator = new IntegratorForTiger(this.ErpInfo);
                     break;
                 case PayrollIntegrationErpType.Netsis:
-                    IErpIntegrator = new IntegratorForNetsis(this.ErpInfo);
+                    aErpIntegrator = new IntegratorForNetsis(this.ErpInfo);
                     break;                
                 default:
-                    IErpIntegrator = null;
+                    aErpIntegrator = null;
                     break;
             }
             
             // This fires whether or not an integrator was created, and the data it passes is the
             // raw ErpInfo.
             OnNotifyMe?.Invoke(this.ErpInfo);
-            return IErpIntegrator;
+            return aErpIntegrator;
         }
 
         /// <summary>
