@@ -48,7 +48,6 @@ namespace PayrollApp.Core
             // Creates the kernel directly: activation by class id needs a registered COM library,
             // which Mono does not have.
             kernel = new Kernel();
-            Sirket sirket = null;
             // ErpInfo must be a JObject. Otherwise the cast yields null and ToString throws.
             // Deserialized without JsonSerializer<T>, so a value of the wrong type throws its own
             // error here rather than a null Logininfo failing later.
@@ -77,7 +76,7 @@ namespace PayrollApp.Core
                 // The period code is year/month, so "2025/12" gives AyKodu 12. A value without a
                 // slash throws and ends as a failed result.
                 Fisana.AyKodu = Convert.ToInt32(aResponseIntegrationData.periodId.Split('/')[1]);
-                Fisana.FisTip = TFisType.ftMahsup; //ftMahsup 
+                Fisana.FisTip = TFisType.ftMahsup;
                 Fisana.ACIK1 = FisAcik1;
                 Fisana.ACIK2 = aResponseIntegrationData.requestId;
                 // Dated the last day of month AyKodu in the period's year, so month 2 of a leap
@@ -167,7 +166,7 @@ namespace PayrollApp.Core
             kernel.HashCode = Logininfo.TrustedKey;
             sirket = kernel.yeniSirketWithToken((TVTTipi)Logininfo.dbType,
                         Logininfo.dbname, Logininfo.dbusername, Logininfo.dbuserpwd,
-                        Logininfo.ErpUsername, Logininfo.ErpUserPass, Logininfo.SSOToken, Logininfo.ErpBranch, true); ;
+                        Logininfo.ErpUsername, Logininfo.ErpUserPass, Logininfo.SSOToken, Logininfo.ErpBranch, true);
             return sirket;
         }
         /// <summary>
