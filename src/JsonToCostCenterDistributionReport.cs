@@ -54,21 +54,12 @@ namespace PayrollApp.Core
 
             // Conversion errors are passed on, so an object that does not fit T fails the whole
             // report rather than being left out of it.
-            try
+            if (jToken.Type == JTokenType.Property)
             {
-                if (jToken.Type == JTokenType.Property)
+                if ((jToken as JProperty).Name == fPropertyName)
                 {
-                    if ((jToken as JProperty).Name == fPropertyName)
-                    {
-                        if (jToken.Parent.isAssigned())
-                            Fobjectlist.Add((jToken.Parent).ToObject<T>());
-                        else Fobjectlist.Add((jToken.Parent).ToObject<T>());
-                    }
+                    Fobjectlist.Add(jToken.Parent.ToObject<T>());
                 }
-            }
-            catch (Exception e)
-            {
-                throw;
             }
         }
 
