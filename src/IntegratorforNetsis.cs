@@ -208,7 +208,7 @@ namespace PayrollApp.Core
                 }
                 return ExicstingVoucherNoList;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
@@ -235,7 +235,7 @@ namespace PayrollApp.Core
                 string yedek11 = RSA.FieldByName("yedek11").AsString;
                 ErpParams.Add("ProjeKodu", yedek11 == "E");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

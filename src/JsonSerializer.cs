@@ -14,7 +14,7 @@ namespace PayrollApp.Core
             {
                 return JsonConvert.SerializeObject(obj, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 return string.Empty;
             }
@@ -25,7 +25,7 @@ namespace PayrollApp.Core
             {
                 return JsonConvert.DeserializeObject<T>(DataStr, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 // Malformed input yields default(T), which is null for reference types.
                 return default(T);
