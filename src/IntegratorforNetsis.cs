@@ -75,13 +75,14 @@ namespace PayrollApp.Core
                 Fisana.TransactSupport = false;
                 // The period code is year/month, so "2025/12" gives AyKodu 12. A value without a
                 // slash throws and ends as a failed result.
-                Fisana.AyKodu = Convert.ToInt32(aResponseIntegrationData.periodId.Split('/')[1]);
+                string[] PeriodParts = aResponseIntegrationData.periodId.Split('/');
+                Fisana.AyKodu = Convert.ToInt32(PeriodParts[1]);
                 Fisana.FisTip = TFisType.ftMahsup;
                 Fisana.ACIK1 = FisAcik1;
                 Fisana.ACIK2 = aResponseIntegrationData.requestId;
                 // Dated the last day of month AyKodu in the period's year, so month 2 of a leap
                 // year gives day 29. AyKodu outside 1..12 throws.
-                int PeriodYear = Convert.ToInt32(aResponseIntegrationData.periodId.Split('/')[0]);
+                int PeriodYear = Convert.ToInt32(PeriodParts[0]);
                 Fisana.Tarih = new DateTime(PeriodYear, Fisana.AyKodu, DateTime.DaysInMonth(PeriodYear, Fisana.AyKodu));
                 foreach (var item in ToDebitlist)
                 {
